@@ -40,12 +40,12 @@ namespace KNmPrtgeBD
 
                 return tmp == null ? DBNull.Value : tmp;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException gEX)
             {
+                // The server may have applied the delta already, so it is not sent again. The
+                // session is rebuilt for the next call.
                 InicializaServer();
-                object tmp = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                return tmp == null ? DBNull.Value : tmp;
+                throw new COMException(gEX.GetType().FullName + Message);
             }
             catch (Exception EX)
             {
@@ -305,7 +305,9 @@ namespace KNmPrtgeBD
             g_valueB = valueB;
 
             {
-                // Assigning com replaces the channel that all later calls and Dispose use.
+                // Assigning com replaces the channel that all later calls and Dispose use. The old
+                // one is aborted, so its connection and server session are released.
+                if (com != null) ((IClientChannel)com).Abort();
                 com = new ServiceWrapper<KNmPrtgeBD.ServiceReference.IKNmPrtgeWCF>(valueA, valueB).Channel;
             }
         }
@@ -534,9 +536,9 @@ namespace KNmPrtgeBD
         }
 
         /// <summary>
-        /// This is the only method after the login group that reconnects and retries once. The
-        /// input is cast again in each branch because the first cast's variable is scoped to the
-        /// try.
+        /// This is the only method after the login group that reconnects and retries once, after a
+        /// communication failure. The input is cast again in that branch because the first cast's
+        /// variable is scoped to the try.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -563,15 +565,11 @@ namespace KNmPrtgeBD
                 pDataOUT = pDataOUT_Serv;
                 return Li_Retorno;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException gEX)
             {
+                // The server may have run the statement already, so it is not run again.
                 InicializaServer();
-                Object[] pDataIN_Serv = (Object[])(pDataIN);
-                Object[] pDataOUT_Serv;
-
-                Int32 Li_Retorno = com.EjecutarSQL(pDataIN_Serv, out pDataOUT_Serv, out pStError);
-                pDataOUT = pDataOUT_Serv;
-                return Li_Retorno;
+                throw new COMException(gEX.GetType().FullName + "  " + Message);
             }
             catch (Exception EX)
             {

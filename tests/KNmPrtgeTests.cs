@@ -133,20 +133,26 @@ namespace KNmPrtgeBD.Tests
             Assert.Equal(new byte[] { 4 }, appServer.AS_GetRecords("Lost", -1, out records, 0, "", ref prms, ref owner));
         }
 
+        // Under Mono a lost session shows up as a TimeoutException. The server may have run a call
+        // that timed out, so it is not sent again: it is reported, and the next call runs on a new session.
         [Fact]
-        public void AS_ApplyUpdatesReconnectsAfterALostSession()
+        public void AS_ApplyUpdatesThatTimesOutIsNotSentAgain()
         {
             object owner = "";
             int errors;
             BreakSession();
+            COMException e = Assert.Throws<COMException>(() => appServer.AS_ApplyUpdates("Applied", new byte[] { 5 }, -1, out errors, ref owner));
+            Assert.Equal("System.TimeoutException" + Inactivity, e.Message);
             Assert.Same(DBNull.Value, appServer.AS_ApplyUpdates("Applied", new byte[] { 5 }, -1, out errors, ref owner));
             Assert.Equal(0, errors);
         }
 
         [Fact]
-        public void EjecutarSQLReconnectsAfterALostSession()
+        public void EjecutarSQLThatTimesOutIsNotSentAgain()
         {
             BreakSession();
+            COMException e = Assert.Throws<COMException>(() => appServer.EjecutarSQL(new object[] { "update t" }, out dataOut, out error));
+            Assert.Equal("System.TimeoutException  " + Inactivity, e.Message);
             Assert.Equal(0, appServer.EjecutarSQL(new object[] { "select 2" }, out dataOut, out error));
             Assert.Equal(new object[] { "select 2" }, dataOut);
         }
