@@ -45,7 +45,7 @@ namespace KNmPrtgeBD
                 // The server may have applied the delta already, so it is not sent again. The
                 // session is rebuilt for the next call.
                 InicializaServer();
-                throw new COMException(gEX.GetType().FullName + Message);
+                throw new COMException(gEX.GetType().FullName + InactivityMessage);
             }
             catch (Exception EX)
             {
@@ -139,8 +139,8 @@ namespace KNmPrtgeBD
             catch (System.TimeoutException gEX)
             {
                 // Timeouts here are not retried. The caller gets the type name followed by the
-                // inactivity text in Message.
-                throw new COMException(gEX.GetType().FullName + Message);
+                // inactivity text in InactivityMessage.
+                throw new COMException(gEX.GetType().FullName + InactivityMessage);
             }
             catch (Exception EX)
             {
@@ -165,7 +165,7 @@ namespace KNmPrtgeBD
             }
             catch (System.TimeoutException gEX)
             {
-                throw new COMException(gEX.GetType().FullName + Message);
+                throw new COMException(gEX.GetType().FullName + InactivityMessage);
             }
             catch (Exception EX)
             {
@@ -190,7 +190,7 @@ namespace KNmPrtgeBD
             }
             catch (System.TimeoutException gEX)
             {
-                throw new COMException(gEX.GetType().FullName + Message);
+                throw new COMException(gEX.GetType().FullName + InactivityMessage);
             }
             catch (Exception EX)
             {
@@ -215,7 +215,7 @@ namespace KNmPrtgeBD
             }
             catch (System.TimeoutException gEX)
             {
-                throw new COMException(gEX.GetType().FullName + Message);
+                throw new COMException(gEX.GetType().FullName + InactivityMessage);
             }
             catch (Exception EX)
             {
@@ -243,7 +243,7 @@ namespace KNmPrtgeBD
             }
             catch (System.TimeoutException gEX)
             {
-                throw new COMException(gEX.GetType().FullName + Message);
+                throw new COMException(gEX.GetType().FullName + InactivityMessage);
             }
             catch (Exception EX)
             {
@@ -266,7 +266,7 @@ namespace KNmPrtgeBD
         /// This text is appended after the exception type name for communication and timeout
         /// failures. It asks the user to log in again after inactivity.
         /// </summary>
-        String Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        String InactivityMessage = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
 		#region Constructor
 		public KNmPrtge()
@@ -389,11 +389,11 @@ namespace KNmPrtgeBD
             {
                 // From here on, the methods do not reconnect. Communication and timeout failures
                 // become a COMException made of the type name and the inactivity text.
-                throw new COMException(gEX.GetType().FullName + Message);
+                throw new COMException(gEX.GetType().FullName + InactivityMessage);
             }
             catch (System.TimeoutException gEX)
             {
-                throw new COMException(gEX.GetType().FullName + Message);
+                throw new COMException(gEX.GetType().FullName + InactivityMessage);
             }
             catch (Exception EX)
             {
@@ -416,11 +416,11 @@ namespace KNmPrtgeBD
             {
                 // These messages put two spaces between the type name and the text, unlike the AS_
                 // methods.
-                throw new COMException(gEX.GetType().FullName + "  " + Message);
+                throw new COMException(gEX.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException gEX)
             {
-                throw new COMException(gEX.GetType().FullName + "  " + Message);
+                throw new COMException(gEX.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception EX)
             {
@@ -441,11 +441,11 @@ namespace KNmPrtgeBD
             }
             catch (System.ServiceModel.CommunicationException gEX)
             {
-                throw new COMException(gEX.GetType().FullName + "  " + Message);
+                throw new COMException(gEX.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException gEX)
             {
-                throw new COMException(gEX.GetType().FullName + "  " + Message);
+                throw new COMException(gEX.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception EX)
             {
@@ -469,11 +469,11 @@ namespace KNmPrtgeBD
             }
             catch (System.ServiceModel.CommunicationException gEX)
             {
-                throw new COMException(gEX.GetType().FullName + "  " + Message);
+                throw new COMException(gEX.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException gEX)
             {
-                throw new COMException(gEX.GetType().FullName + "  " + Message);
+                throw new COMException(gEX.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception EX)
             {
@@ -497,11 +497,11 @@ namespace KNmPrtgeBD
             }
             catch (System.ServiceModel.CommunicationException gEX)
             {
-                throw new COMException(gEX.GetType().FullName + "  " + Message);
+                throw new COMException(gEX.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException gEX)
             {
-                throw new COMException(gEX.GetType().FullName + "  " + Message);
+                throw new COMException(gEX.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception EX)
             {
@@ -523,11 +523,11 @@ namespace KNmPrtgeBD
             }
             catch (System.ServiceModel.CommunicationException gEX)
             {
-                throw new COMException(gEX.GetType().FullName + "  " + Message);
+                throw new COMException(gEX.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException gEX)
             {
-                throw new COMException(gEX.GetType().FullName + "  " + Message);
+                throw new COMException(gEX.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception EX)
             {
@@ -569,7 +569,7 @@ namespace KNmPrtgeBD
             {
                 // The server may have run the statement already, so it is not run again.
                 InicializaServer();
-                throw new COMException(gEX.GetType().FullName + "  " + Message);
+                throw new COMException(gEX.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception EX)
             {
