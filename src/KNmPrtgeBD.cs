@@ -326,10 +326,9 @@ namespace KNmPrtgeBD
                 g_data_in = p_data_in;
                 // p_data_in must be an object[]. Any other type fails the cast and is reported
                 // through the general handler as a COMException.
-                object[] Lstr_Params = (Object[])(p_data_in);
                 object[] Lstr_Params_Out;
 
-                Int32 Li_Retorno = com.ProgramLogin(Lstr_Params, out Lstr_Params_Out, out p_txtError);
+                Int32 Li_Retorno = com.ProgramLogin((Object[])(p_data_in), out Lstr_Params_Out, out p_txtError);
 
                 p_data_out = Lstr_Params_Out;
                 return Li_Retorno;
@@ -340,13 +339,13 @@ namespace KNmPrtgeBD
             }
             catch (System.ServiceModel.CommunicationException gEX)
             {
-                p_data_out = (object)(0);
+                p_data_out = 0;
                 p_txtError = gEX.Message;
                 return 0;
             }
             catch (System.TimeoutException gEX)
             {
-                p_data_out = (object)(0);
+                p_data_out = 0;
                 p_txtError = gEX.Message;
                 return 0;
             }
@@ -457,9 +456,8 @@ namespace KNmPrtgeBD
         {
             try
             {
-                Object[] Lstr_Params = (Object[])(pArrPrograma);
                 Object[] Lstr_Params_Out;
-                com.BuscarPathProgramaArreglo(Lstr_Params, pStParams, pStTipUsua, pStCodUsua, out Lstr_Params_Out);
+                com.BuscarPathProgramaArreglo((Object[])(pArrPrograma), pStParams, pStTipUsua, pStCodUsua, out Lstr_Params_Out);
 
                 pDataOUT = Lstr_Params_Out;
             }
@@ -486,10 +484,7 @@ namespace KNmPrtgeBD
         {
             try
             {
-                Object[] Lstr_Params = (Object[])(pDataIN);
-                Int32 Li_Retorno = com.GenerarRMT(Lstr_Params);
-
-                return Li_Retorno;
+                return com.GenerarRMT((Object[])(pDataIN));
             }
             catch (System.ServiceModel.FaultException gEX)
             {
@@ -514,8 +509,7 @@ namespace KNmPrtgeBD
         {
             try
             {
-                Object[] Lstr_Params = (Object[])(pDataIN);
-                com.AsignaEmpresa(Lstr_Params);
+                com.AsignaEmpresa((Object[])(pDataIN));
             }
             catch (System.ServiceModel.FaultException gEX)
             {
@@ -537,17 +531,15 @@ namespace KNmPrtgeBD
 
         /// <summary>
         /// This is the only method after the login group that reconnects and retries once, after a
-        /// communication failure. The input is cast again in that branch because the first cast's
-        /// variable is scoped to the try.
+        /// communication failure.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
             try
             {
-                Object[] pDataIN_Serv = (Object[])(pDataIN);
                 Object[] pDataOUT_Serv;
 
-                Int32 Li_Retorno = com.EjecutarSQL(pDataIN_Serv, out pDataOUT_Serv, out pStError);
+                Int32 Li_Retorno = com.EjecutarSQL((Object[])(pDataIN), out pDataOUT_Serv, out pStError);
                 pDataOUT = pDataOUT_Serv;
                 return Li_Retorno;
             }
@@ -558,10 +550,9 @@ namespace KNmPrtgeBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                Object[] pDataIN_Serv = (Object[])(pDataIN);
                 Object[] pDataOUT_Serv;
 
-                Int32 Li_Retorno = com.EjecutarSQL(pDataIN_Serv, out pDataOUT_Serv, out pStError);
+                Int32 Li_Retorno = com.EjecutarSQL((Object[])(pDataIN), out pDataOUT_Serv, out pStError);
                 pDataOUT = pDataOUT_Serv;
                 return Li_Retorno;
             }
